@@ -6,20 +6,8 @@ namespace IndividualFoodBars
 {
     public partial class IndividualConfigStuff : OptionInterface
     {
-        public Configurable<int> plyFoodMul; //Food multiplier decides a multiple of the available pips
-
-        public Configurable<bool> colorlessMeters; //Doesnt show character color
-        public Configurable<bool> modifyShelterDoors; //Changes shelter door behavior to require all players to decide with their food states in mind
-        public Configurable<bool> malnourishedAfterDeath; // Any player that dies from suicide (notably doesnt override anything from other mods) is considered malnourished.
-
-        public IndividualConfigStuff(Main mod) {
-            colorlessMeters = config.Bind<bool>("colorlessMeters", false); //Doesnt show character color
-            modifyShelterDoors = config.Bind<bool>("modifyShelterDoors", true); //Changes shelter door behavior to require all players to decide with their food states in mind
-            malnourishedAfterDeath = config.Bind<bool>("malnourishedAfterDeath", false); // Any player that dies from suicide (notably doesnt override anything from other mods) is considered malnourished.
-            // The key is "foodCount", not the field name, so the saved value is found under that
-            // key. The value is limited to 1–3.
-            plyFoodMul = config.Bind<int>("foodCount", 1, new ConfigAcceptableRange<int>(1, 3)); //A multiplier on required food to advance (or get in this moment, the preexisting values)
-        }
+        // Row spacing of Elements, as between the rows of Initialize.
+        private const float margin = 30f;
 
         //Interface Shit!
         public UIelement[] Elements(int page, float x, float y)
@@ -61,6 +49,20 @@ namespace IndividualFoodBars
 
             // The elements are added to the tab directly, so the returned array is always empty.
             return new UIelement[0];
+        }
+    }
+
+    public static class ConfigTunnel
+    {
+        /// <summary>
+        /// The option's input control at the given place, the same text box Initialize makes for
+        /// it, handed back for the caller to add; xSize is its width.
+        /// </summary>
+        public static UIelement[] CreateConfigTunnel(this Configurable<float> option, Vector2 pos, string description, float rowHeight, out float xSize)
+        {
+            OpTextBox textBox = new OpTextBox(option, pos, 70f) { description = description };
+            xSize = textBox.size.x;
+            return new UIelement[] { textBox };
         }
     }
 }

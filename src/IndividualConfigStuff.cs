@@ -7,7 +7,7 @@ using System.Linq;
 
 namespace IndividualFoodBars
 {
-    public class IndividualConfigStuff : OptionInterface
+    public partial class IndividualConfigStuff : OptionInterface
     {
         public static List<UIelement> elements;
         public readonly Configurable<float> plyFoodMul;
