@@ -545,8 +545,8 @@ namespace IndividualFoodBars
 
                 self.characterStatsJollyplayer[p.playerNumber] = new SlugcatStats(name, IsMalnourished(p.playerNumber));
 
-                // Integer truncation after multiplying by the option, which is limited to 1–3. For
-                // example, 7 max food and 4 to hibernate at ×2 become 14 and 8.
+                // Integer truncation after multiplying by the option. For example, 7 max food and
+                // 4 to hibernate at ×2 become 14 and 8.
                 self.characterStatsJollyplayer[p.playerNumber].maxFood = (int)(self.characterStatsJollyplayer[p.playerNumber].maxFood * config.plyFoodMul.Value);
                 self.characterStatsJollyplayer[p.playerNumber].foodToHibernate = (int)(self.characterStatsJollyplayer[p.playerNumber].foodToHibernate * config.plyFoodMul.Value);
             }

@@ -664,8 +664,8 @@ public class World
     public World(RainWorldGame game)
     {
         this.game = game;
-        AbstractRoom shelter = new AbstractRoom("SHELTER", new IntVector2(40, 20), true);
-        shelter.realizedRoom = new Room(game, shelter);
+        AbstractRoom shelter = new AbstractRoom(new IntVector2(40, 20), true);
+        shelter.realizedRoom = new Room(shelter);
         abstractRooms = new[] { shelter };
     }
 
@@ -674,14 +674,12 @@ public class World
 
 public class AbstractRoom
 {
-    public string name;
     public IntVector2 size;
     public bool shelter;
     public Room realizedRoom;
 
-    public AbstractRoom(string name, IntVector2 size, bool shelter)
+    public AbstractRoom(IntVector2 size, bool shelter)
     {
-        this.name = name;
         this.size = size;
         this.shelter = shelter;
     }
@@ -695,14 +693,12 @@ public class Room
         public IntVector2 StartTile;
     }
 
-    public RainWorldGame game;
     public AbstractRoom abstractRoom;
     public ShortcutData[] shortcuts = { new ShortcutData { StartTile = new IntVector2(1, 2) } };
     public AImap aimap;
 
-    public Room(RainWorldGame game, AbstractRoom abstractRoom)
+    public Room(AbstractRoom abstractRoom)
     {
-        this.game = game;
         this.abstractRoom = abstractRoom;
         aimap = new AImap(this);
     }
@@ -954,7 +950,6 @@ public class Player : Creature, HUD.IOwnAHUD
 
 public class RoomCamera
 {
-    public RainWorldGame game;
     public Room room;
     public int currentCameraPosition;
     public AbstractCreature followAbstractCreature;
@@ -962,7 +957,6 @@ public class RoomCamera
 
     public RoomCamera(RainWorldGame game, AbstractCreature follow)
     {
-        this.game = game;
         followAbstractCreature = follow;
         room = follow.Room.realizedRoom;
         hud = new HUD.HUD(new[] { new FContainer(), new FContainer() }, game.rainWorld, follow.realizedCreature as Player);
