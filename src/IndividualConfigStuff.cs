@@ -63,9 +63,9 @@ namespace IndividualFoodBars
         private void Slider(Configurable<float> configurable, float posX, float posY, int length, byte decimalNum, bool vertical, string name, string description)
         {
             // The slider is drawn 30 units below posY so the label placed at posY sits above it.
-            OpFloatSlider opCheckBox = new OpFloatSlider(configurable, new Vector2(posX, posY - 30f), length, decimalNum, vertical);
-            opCheckBox.description = description;
-            elements.Add(opCheckBox);
+            OpFloatSlider opSlider = new OpFloatSlider(configurable, new Vector2(posX, posY - 30f), length, decimalNum, vertical);
+            opSlider.description = description;
+            elements.Add(opSlider);
             elements.Add(new OpLabel(posX, posY, name, false));
         }
         private void TextBox(Configurable<float> configurable, float posX, float posY, float sizeX, string name, string description)

@@ -192,10 +192,10 @@ namespace IndividualFoodBars
 
             On.ShelterDoor.Close += ShelterDoorClose;
 
-            var recover = new Hook(typeof(Player).GetProperty("Malnourished", BindingFlags.Instance | BindingFlags.Public).GetGetMethod(),
+            new Hook(typeof(Player).GetProperty("Malnourished", BindingFlags.Instance | BindingFlags.Public).GetGetMethod(),
                 typeof(Main).GetMethod("PlayerMalnourished", BindingFlags.Static | BindingFlags.Public));
 
-            Hook slugstathook = new Hook( typeof(Player).GetProperty("slugcatStats", BindingFlags.Instance | BindingFlags.Public).GetGetMethod(),
+            new Hook(typeof(Player).GetProperty("slugcatStats", BindingFlags.Instance | BindingFlags.Public).GetGetMethod(),
                 typeof(Main).GetMethod("slugcatStats", BindingFlags.Static | BindingFlags.Public));
         }
 
@@ -259,11 +259,11 @@ namespace IndividualFoodBars
         {
             if (infoodblock) ModManager.CoopAvailable = true;
 
-            SlugcatStats toipus = orig(self);
+            SlugcatStats stats = orig(self);
 
             if (infoodblock) ModManager.CoopAvailable = false;
 
-            return toipus;
+            return stats;
         }
 
         /// <summary>
@@ -315,8 +315,8 @@ namespace IndividualFoodBars
             }
             // Only the player-owned, non-pup vanilla meter is altered. Its own visibility counters
             // are zeroed every frame, so its fade is recomputed from zero each draw.
-            bool doStupid = self.hud.owner.GetOwnerType() == HUD.HUD.OwnerType.Player && !self.IsPupFoodMeter;
-            if (doStupid) //Player are special because they share with creatures names, ignore if the hud is for something else.
+            bool isPlayerMeter = self.hud.owner.GetOwnerType() == HUD.HUD.OwnerType.Player && !self.IsPupFoodMeter;
+            if (isPlayerMeter) //Player are special because they share with creatures names, ignore if the hud is for something else.
             {
                 self.visibleCounter = 0;
                 //The effectively forces continous determination of fade.
@@ -329,15 +329,15 @@ namespace IndividualFoodBars
             //We handle it post handling meters, as drawpos still uses cycle metercount for visibility determination and we arnt discarding that.
             //What we do here is just override fade to the maximum of all meters visibilities, which technically just determines if anything is visible, not all of cycle.
 
-            if (doStupid)
+            if (isPlayerMeter)
             {
                 // Runs after orig so that DrawPos still sees the vanilla fade logic. The final
                 // fade becomes the highest fade among the separate meters; with no separate meters
                 // it is 0.
-                List<SeparateFoodMeter> meter = FoodMeters(self.hud);
+                List<SeparateFoodMeter> meters = FoodMeters(self.hud);
                 float maximum = 0f;
-                foreach (SeparateFoodMeter met in meter) {
-                    maximum = Mathf.Max(maximum, met.fade);
+                foreach (SeparateFoodMeter meter in meters) {
+                    maximum = Mathf.Max(maximum, meter.fade);
                 }
                 self.fade = maximum;
             }
@@ -409,12 +409,12 @@ namespace IndividualFoodBars
                         else
                         {
 
-                                // flag requires the player to be in a shelter room, more than 6
+                                // settledInShelter requires the player to be in a shelter room, more than 6
                                 // Manhattan tiles from the first shortcut's start, inside the door
                                 // range, and, under MMF, idle for over 10 ticks and not
                                 // corridor-climbing. It only matters for the malnourished branch
                                 // below.
-                                bool flag = player.realizedCreature.room != null //First off there must be a room
+                                bool settledInShelter = player.realizedCreature.room != null //First off there must be a room
                                                                                  //This one here makes sure you are close to the start of the shortcut still, making sure you aren't in a progress state to be blocked by a door for some reason
                                 && player.Room.shelter && Custom.ManhattanDistance(player.pos.Tile, (player.realizedCreature as Player).room.shortcuts[0].StartTile) > 6
                                                                                                                                                                     //Also we have a braindead cooldown in the moment. So as a rule, you wont do anything too close to the shelter, as we dont want the door to handle this in-detail!
@@ -427,7 +427,7 @@ namespace IndividualFoodBars
                                 ((player.realizedCreature as Player).Sleeping && !(player.realizedCreature as Player).stillInStartShelter) ||
                                 // Malnourishment support, we countdown pips. MalnourishedRatio just determines the minimum score required to advance.
                                 //then the player reference must be inside the door range, otherwise we wouldnt be able to advance
-                                ((fvars(player).malnourished && !(player.realizedCreature as Player).stillInStartShelter && MalnourishedRatio() < 1f && game.rainWorld.options.jollyDifficulty != Options.JollyDifficulty.HARD && sta(player).foodInStomach < (player.realizedCreature as Player).slugcatStats.foodToHibernate) && flag)))
+                                ((fvars(player).malnourished && !(player.realizedCreature as Player).stillInStartShelter && MalnourishedRatio() < 1f && game.rainWorld.options.jollyDifficulty != Options.JollyDifficulty.HARD && sta(player).foodInStomach < (player.realizedCreature as Player).slugcatStats.foodToHibernate) && settledInShelter)))
                             {
                                 doorsAllowed++;
                             }
@@ -501,13 +501,13 @@ namespace IndividualFoodBars
                 // Starts with camera 0 and switches to the first camera that follows this player
                 // and either differs in room or position from camera 0 or has a split-screen mode
                 // on. Camera 0 otherwise.
-                foreach (RoomCamera pam in self.abstractCreature.world.game.cameras)
+                foreach (RoomCamera camera in self.abstractCreature.world.game.cameras)
                 {
                     //This is the proper anti-dupe for the arena, while my equality is bad, It does everything it should get away.
                     //Do note rotund and the base game ignores splitscreen cameras, they both only consider the first player for the bars.
-                    if ((cam.room != pam.room || cam.currentCameraPosition != pam.currentCameraPosition || (splitscreen && SplitscreenPermaSplit()) || (splitscreen && SplitscreenDualDisplay())) && pam.followAbstractCreature == self.abstractCreature)
+                    if ((cam.room != camera.room || cam.currentCameraPosition != camera.currentCameraPosition || (splitscreen && SplitscreenPermaSplit()) || (splitscreen && SplitscreenDualDisplay())) && camera.followAbstractCreature == self.abstractCreature)
                     {
-                        cam = pam;
+                        cam = camera;
                         break;
                     }
                 }
@@ -674,12 +674,12 @@ namespace IndividualFoodBars
             // logged and that player is not counted.
             if (game == null) return 0;
             int count = 0;
-            foreach (AbstractCreature creena in game.Players)
+            foreach (AbstractCreature player in game.Players)
             {
                 try
                 {
-                    if ((config.malnourishedAfterDeath.Value && ( creena.state.dead || creena.realizedCreature == null ))
-                        || sta(creena).foodInStomach < (creena.realizedCreature as Player).slugcatStats.foodToHibernate) count++;
+                    if ((config.malnourishedAfterDeath.Value && ( player.state.dead || player.realizedCreature == null ))
+                        || sta(player).foodInStomach < (player.realizedCreature as Player).slugcatStats.foodToHibernate) count++;
                 }
                 catch (SystemException e)
                 {
@@ -716,7 +716,7 @@ namespace IndividualFoodBars
                 return;
             }
 
-            string unrecognizede = "";
+            string foodDataSection = "";
 
             //Then we compare to determine difficulty related malnourished, the rest is based on the players statistics from the cycle.
             try
@@ -752,7 +752,7 @@ namespace IndividualFoodBars
                         // malnourished next cycle only if the option is on.
                         MalnourishedFoodData.Add(new LoadedFoodData(playerState.playerNumber, 0, config.malnourishedAfterDeath.Value, false));
                     }
-                    else unrecognizede += (unrecognizede == "" ? "" : "<foodA>") + playerState.playerNumber.ToString() + "<foodB>" + ((int)0).ToString() + "<foodB>" + config.malnourishedAfterDeath.Value.ToString() + "<foodB>" + false.ToString();
+                    else foodDataSection += (foodDataSection == "" ? "" : "<foodA>") + playerState.playerNumber.ToString() + "<foodB>" + ((int)0).ToString() + "<foodB>" + config.malnourishedAfterDeath.Value.ToString() + "<foodB>" + false.ToString();
 
                     continue;
                 }
@@ -798,15 +798,15 @@ namespace IndividualFoodBars
                 }
                 else //Without malnourishment, the data is not required to handle loaded data.
                 {
-                    if (!self.Players[z].state.dead) unrecognizede += (unrecognizede == "" ? "" : "<foodA>") + playerState.playerNumber.ToString() + "<foodB>" + food.ToString() + "<foodB>" + nextCycleNaturalMalnourished.ToString() + "<foodB>" + nextCycleMalnourished.ToString();
-                    else unrecognizede += (unrecognizede == "" ? "" : "<foodA>") + playerState.playerNumber.ToString() + "<foodB>" + ((int)0).ToString() + "<foodB>" + config.malnourishedAfterDeath.Value.ToString() + "<foodB>" + false.ToString();
+                    if (!self.Players[z].state.dead) foodDataSection += (foodDataSection == "" ? "" : "<foodA>") + playerState.playerNumber.ToString() + "<foodB>" + food.ToString() + "<foodB>" + nextCycleNaturalMalnourished.ToString() + "<foodB>" + nextCycleMalnourished.ToString();
+                    else foodDataSection += (foodDataSection == "" ? "" : "<foodA>") + playerState.playerNumber.ToString() + "<foodB>" + ((int)0).ToString() + "<foodB>" + config.malnourishedAfterDeath.Value.ToString() + "<foodB>" + false.ToString();
                 }
             }
 
-            Debug.Log("DATA: " + unrecognizede);
+            Debug.Log("DATA: " + foodDataSection);
 
             //No data, no cycle saving as unrecognized. Otherwise, the game tells the save to save as unrecognized. we use unrecognized to add our own saving data.
-            if (unrecognizede != "" && !malnourished)
+            if (foodDataSection != "" && !malnourished)
             {
                 //The data is in the following format:
 
@@ -820,7 +820,7 @@ namespace IndividualFoodBars
 
                 */
 
-                self.GetStorySession.saveState.AddUnrecognized(new string[] { "FOODDATA", unrecognizede }); //Safe against mods that utilize section feature from unrecognised, changes right inside the field not another.
+                self.GetStorySession.saveState.AddUnrecognized(new string[] { "FOODDATA", foodDataSection }); //Safe against mods that utilize section feature from unrecognised, changes right inside the field not another.
             }
 
             orig(self, malnourished, fromWarpPoint);
@@ -856,7 +856,7 @@ namespace IndividualFoodBars
             orig(self);
         }
 
-        //i was too lazy to give these proper names, so be it! btw we should probably not use it for our own shared reference becuaes this reference cleans up.
+        //We should probably not use it for our own shared reference becuaes this reference cleans up.
 
         public static void OnLoadGame(On.SaveState.orig_LoadGame orig, SaveState self, string str, RainWorldGame game)
         {
@@ -877,37 +877,37 @@ namespace IndividualFoodBars
                 //Sections are denoted by <svA> first followed by Mod info, then inside the same section the saved bytes, otherwise if isnt a registered save piece, unrecognized.
 
 
-                string[] regs = Regex.Split(str, "<svA>");
-                List<string[]> stra = new List<string[]>();
+                string[] chunks = Regex.Split(str, "<svA>");
+                List<string[]> sections = new List<string[]>();
 
-                for (int u = 0; u < regs.Length; u++)
+                for (int u = 0; u < chunks.Length; u++)
                 {
                     // Splits each "<svA>" chunk into a key and its data at "<svB>". Empty leading
                     // chunks are skipped.
-                    string[] pair = Regex.Split(regs[u], "<svB>");
+                    string[] pair = Regex.Split(chunks[u], "<svB>");
                     if (pair.Length > 0 && pair[0].Length > 0)
                     {
-                        stra.Add(pair);
+                        sections.Add(pair);
                     }
                 }
 
-                foreach(string[] thingy in stra)
+                foreach(string[] section in sections)
                 {
-                    if(thingy[0] == "FOODDATA")
+                    if(section[0] == "FOODDATA")
                     {
                         //The following data is avaliable: plynum food malnourished dead
 
 
-                        string[] bruh = Regex.Split(thingy[1], "<foodA>");
-                        Debug.Log("Found Food Data! " + thingy[1]);
-                        foreach (string pl in bruh)
+                        string[] records = Regex.Split(section[1], "<foodA>");
+                        Debug.Log("Found Food Data! " + section[1]);
+                        foreach (string record in records)
                         {
-                            string[] yes = Regex.Split(pl, "<foodB>");
+                            string[] fields = Regex.Split(record, "<foodB>");
                             int plynum, food;
                             bool malnourished, dead;
                             // A record is used only if all four fields parse. A malformed record
                             // is skipped silently, and one with fewer than four fields throws.
-                            if (int.TryParse(yes[0], out plynum) && int.TryParse(yes[1], out food) && bool.TryParse(yes[2], out malnourished) && bool.TryParse(yes[3], out dead))
+                            if (int.TryParse(fields[0], out plynum) && int.TryParse(fields[1], out food) && bool.TryParse(fields[2], out malnourished) && bool.TryParse(fields[3], out dead))
                             {
                                 FoodData.Add(new LoadedFoodData(plynum, food, malnourished, dead));
                                 Debug.Log("FOOD DATA LOADED: " + plynum.ToString() + " FOOD: " + food.ToString() + " MALNOURISHED: " + malnourished.ToString() + " DEAD: " + dead.ToString());
@@ -919,11 +919,11 @@ namespace IndividualFoodBars
 
             // FOODDATA strings are removed after parsing so they are not saved back a second time.
             // The index and count step back by one after each removal.
-            int ask = self.unrecognizedSaveStrings.Count;
-            for (int apple = 0; apple < ask; apple ++)
+            int count = self.unrecognizedSaveStrings.Count;
+            for (int i = 0; i < count; i++)
             {
-                string orangef = self.unrecognizedSaveStrings[apple];
-                if (orangef.Contains("FOODDATA")) { self.unrecognizedSaveStrings.RemoveAt(apple); apple--; ask--; }
+                string saveString = self.unrecognizedSaveStrings[i];
+                if (saveString.Contains("FOODDATA")) { self.unrecognizedSaveStrings.RemoveAt(i); i--; count--; }
             }
         }
 
