@@ -1273,18 +1273,18 @@ namespace IndividualFoodBars
                 {
                     // This always evaluates to 1, so the meter fades fully in on the map or while
                     // refusing food.
-                    float num2 = Mathf.Max((this.visibleCounter > 0) ? 1f : 0f, 1f);
+                    float targetFade = Mathf.Max((this.visibleCounter > 0) ? 1f : 0f, 1f);
                     if (hud.showKarmaFoodRain)
                     {
-                        num2 = 1f;
+                        targetFade = 1f;
                     }
-                    if (this.fade < num2)
+                    if (this.fade < targetFade)
                     {
-                        this.fade = Mathf.Min(num2, this.fade + 0.1f);
+                        this.fade = Mathf.Min(targetFade, this.fade + 0.1f);
                     }
                     else
                     {
-                        this.fade = Mathf.Max(num2, this.fade - 0.1f);
+                        this.fade = Mathf.Max(targetFade, this.fade - 0.1f);
                     }
                     this.UpdateShowCount();
                 }
@@ -1328,10 +1328,10 @@ namespace IndividualFoodBars
                 int myindex = MyFoodMeterIndex(this, hud);
                 // The row index is this meter's index, plus the pup bars for meters after the
                 // first, plus gourmand rows for meters after the first. Each row is 25 pixels.
-                float num4 = (float)myindex + (float)((myindex != 0 && this.hud.foodMeter.pupBars != null) ? this.hud.foodMeter.pupBars.Count : 0);
+                float row = myindex + ((myindex != 0 && this.hud.foodMeter.pupBars != null) ? this.hud.foodMeter.pupBars.Count : 0);
                 if (this.hud.gourmandmeter != null && myindex != 0)
                 {
-                    num4 += this.hud.gourmandmeter.visibleRows;
+                    row += this.hud.gourmandmeter.visibleRows;
                 }
                 if (this.ply.realizedCreature != null && (this.ply.realizedCreature as Player).forceSleepCounter > 0)
                 {
@@ -1350,7 +1350,7 @@ namespace IndividualFoodBars
                 // value pushes it past the survival limit, away from the food.
                 this.MoveSurvivalLimit(Mathf.Lerp((float)this.survivalLimit, (float)this.CurrentFood, this.forceSleep), false);
 
-                this.pos = Vector2.Lerp(new Vector2(Mathf.Max(50f, this.hud.rainWorld.options.SafeScreenOffset.x + 5.5f), Mathf.Max(25f, this.hud.rainWorld.options.SafeScreenOffset.y + 17.25f) + 5f + 25f * num4), this.hud.karmaMeter.pos + new Vector2(0f, 25f * num4) + Custom.DegToVec(Mathf.Lerp(90f, 135f, this.downInCorner)) * (this.hud.karmaMeter.Radius + 22f + Custom.SCurve(Mathf.Pow(this.hud.rainMeter.fade, 0.4f), 0.5f) * 8f), Custom.SCurve(1f - this.downInCorner, 0.5f));
+                this.pos = Vector2.Lerp(new Vector2(Mathf.Max(50f, this.hud.rainWorld.options.SafeScreenOffset.x + 5.5f), Mathf.Max(25f, this.hud.rainWorld.options.SafeScreenOffset.y + 17.25f) + 5f + 25f * row), this.hud.karmaMeter.pos + new Vector2(0f, 25f * row) + Custom.DegToVec(Mathf.Lerp(90f, 135f, this.downInCorner)) * (this.hud.karmaMeter.Radius + 22f + Custom.SCurve(Mathf.Pow(this.hud.rainMeter.fade, 0.4f), 0.5f) * 8f), Custom.SCurve(1f - this.downInCorner, 0.5f));
             }
 
             private void UpdateShowCount()
@@ -1537,7 +1537,6 @@ namespace IndividualFoodBars
                             this.rads[i, 0] = Custom.LerpAndTick(this.rads[i, 0], (float)this.circles[i].snapRad, 0.0001f, 0.2f);
                         }
                     }
-                    int num = 1;
                     this.circles[0].color = 0;
                     for (int j = 0; j < this.circles.Length; j++)
                     {
@@ -1545,7 +1544,7 @@ namespace IndividualFoodBars
                         this.circles[j].pos = this.DrawPos(1f);
                         this.circles[j].rad = this.rads[j, 0];
                     }
-                    this.circles[0].fade = (this.plopped ? (this.meter.fade * (float)num) : 0f);
+                    this.circles[0].fade = (this.plopped ? this.meter.fade : 0f);
                     if (this.eaten)
                     {
                         this.eatCounter--;
@@ -1733,8 +1732,7 @@ namespace IndividualFoodBars
                 public void DrawBellyPlus(float timeStacker)
                 {
                     //Handles visibility prerequisites (bonuspips)
-                    bool checkBonus = this.owner.visibleCounter == 1 && this.bonusCircles != null;
-                    if (checkBonus)
+                    if (this.owner.visibleCounter == 1 && this.bonusCircles != null)
                     {
                         for (int i = 0; i < this.bonusCircles.Count; i++)
                         {
@@ -1742,36 +1740,33 @@ namespace IndividualFoodBars
                             this.bonusCircles2[i].isVisible = false;
                         }
                     }
-                    bool checkBonus2 = this.owner.showCount >= this.owner.maxFood && !RotundWorld.BellyPlus.VisualsOnly();
-                    if (checkBonus2)
+                    if (this.owner.showCount >= this.owner.maxFood && !RotundWorld.BellyPlus.VisualsOnly())
                     {
-                        int num = owner.circles.Count - 1;
+                        int lastCircle = owner.circles.Count - 1;
                         float alpha = 0f;
-                        bool visible = owner.circles[num].circles[1].sprite.isVisible;
+                        bool visible = owner.circles[lastCircle].circles[1].sprite.isVisible;
                         if (visible)
                         {
-                            alpha = owner.circles[num].circles[1].sprite.alpha;
+                            alpha = owner.circles[lastCircle].circles[1].sprite.alpha;
                         }
                         // The bonus pip count is limited to 4 per bonus circle. For example, 6
                         // over max with 3 bonus circles gives min(6, 12) = 6.
-                        int num2 = Mathf.Min(owner.CurrentFood - owner.maxFood, RotundWorld.BellyPlus.MaxBonusPips * 4);
+                        int bonusPips = Mathf.Min(owner.CurrentFood - owner.maxFood, RotundWorld.BellyPlus.MaxBonusPips * 4);
                         for (int i = 0; i < RotundWorld.BellyPlus.MaxBonusPips; i++)
                         {
                             this.bonusCircles[i].isVisible = false;
                             this.bonusCircles2[i].isVisible = false;
-                            bool flag = num2 >= 1 + 4 * i;
-                            if (flag)
+                            if (bonusPips >= 1 + 4 * i)
                             {
-                                BonusPipVisibility(this, timeStacker, this.bonusCircles[i], i, false, alpha, num2);
+                                BonusPipVisibility(this, timeStacker, this.bonusCircles[i], i, false, alpha, bonusPips);
                             }
                             // Stops at the first bonus circle that is not yet full, so the flipped
                             // second sprite only shows for full groups of four.
-                            bool flag2 = num2 < 4 + 4 * i;
-                            if (flag2)
+                            if (bonusPips < 4 + 4 * i)
                             {
                                 return;
                             }
-                            BonusPipVisibility(this, timeStacker, this.bonusCircles2[i], i, true, alpha, num2);
+                            BonusPipVisibility(this, timeStacker, this.bonusCircles2[i], i, true, alpha, bonusPips);
                         }
                     }
                 }
@@ -1779,16 +1774,16 @@ namespace IndividualFoodBars
                 public static void BonusPipVisibility(QuarterPipShower self, float timeStacker, FSprite mySprite, int circleCount, bool flipped, float alpha, int pipShow)
                 {
                     mySprite.isVisible = true;
-                    int num = self.owner.circles.Count - 1;
-                    int num2 = (pipShow < 4 * (circleCount + 1)) ? 3 : 2;
+                    int lastCircle = self.owner.circles.Count - 1;
+                    int quarterLimit = (pipShow < 4 * (circleCount + 1)) ? 3 : 2;
                     // The quarter sprite index is limited to 3 for a partial group and to 2 for a
                     // full group.
-                    int num3 = Mathf.Min(pipShow - circleCount * 4, num2);
-                    mySprite.element = Futile.atlasManager.GetElementWithName("QuarterPips" + num3.ToString());
-                    mySprite.scale = 1f * (Mathf.Lerp(self.owner.circles[num].circles[0].lastRad, self.owner.circles[num].circles[0].rad, timeStacker) / self.owner.circles[num].circles[0].snapRad);
-                    mySprite.x = self.owner.circles[num].DrawPos(timeStacker).x + self.owner.CircleDistance(timeStacker) * (float)(circleCount + 1);
-                    mySprite.y = self.owner.circles[num].DrawPos(timeStacker).y;
-                    mySprite.color = self.owner.circles[num].circles[0].sprite.color;
+                    int quarters = Mathf.Min(pipShow - circleCount * 4, quarterLimit);
+                    mySprite.element = Futile.atlasManager.GetElementWithName("QuarterPips" + quarters.ToString());
+                    mySprite.scale = Mathf.Lerp(self.owner.circles[lastCircle].circles[0].lastRad, self.owner.circles[lastCircle].circles[0].rad, timeStacker) / self.owner.circles[lastCircle].circles[0].snapRad;
+                    mySprite.x = self.owner.circles[lastCircle].DrawPos(timeStacker).x + self.owner.CircleDistance(timeStacker) * (circleCount + 1);
+                    mySprite.y = self.owner.circles[lastCircle].DrawPos(timeStacker).y;
+                    mySprite.color = self.owner.circles[lastCircle].circles[0].sprite.color;
                     mySprite.alpha = alpha / ((pipShow >= 4 * (circleCount + 1)) ? 1 : 2);
                     if (flipped)
                     {
