@@ -752,7 +752,7 @@ namespace IndividualFoodBars
                         // malnourished next cycle only if the option is on.
                         MalnourishedFoodData.Add(new LoadedFoodData(playerState.playerNumber, 0, config.malnourishedAfterDeath.Value, false));
                     }
-                    else foodDataSection += (foodDataSection == "" ? "" : "<foodA>") + playerState.playerNumber.ToString() + "<foodB>" + ((int)0).ToString() + "<foodB>" + config.malnourishedAfterDeath.Value.ToString() + "<foodB>" + false.ToString();
+                    else foodDataSection += (foodDataSection == "" ? "" : "<foodA>") + playerState.playerNumber.ToString() + "<foodB>" + 0.ToString() + "<foodB>" + config.malnourishedAfterDeath.Value.ToString() + "<foodB>" + false.ToString();
 
                     continue;
                 }
@@ -799,7 +799,7 @@ namespace IndividualFoodBars
                 else //Without malnourishment, the data is not required to handle loaded data.
                 {
                     if (!self.Players[z].state.dead) foodDataSection += (foodDataSection == "" ? "" : "<foodA>") + playerState.playerNumber.ToString() + "<foodB>" + food.ToString() + "<foodB>" + nextCycleNaturalMalnourished.ToString() + "<foodB>" + nextCycleMalnourished.ToString();
-                    else foodDataSection += (foodDataSection == "" ? "" : "<foodA>") + playerState.playerNumber.ToString() + "<foodB>" + ((int)0).ToString() + "<foodB>" + config.malnourishedAfterDeath.Value.ToString() + "<foodB>" + false.ToString();
+                    else foodDataSection += (foodDataSection == "" ? "" : "<foodA>") + playerState.playerNumber.ToString() + "<foodB>" + 0.ToString() + "<foodB>" + config.malnourishedAfterDeath.Value.ToString() + "<foodB>" + false.ToString();
                 }
             }
 
@@ -1134,10 +1134,10 @@ namespace IndividualFoodBars
                 this.maxFood = maxFood;
                 this.survivalLimit = survivalLimit;
                 this.myCamera = roomCamera;
-                this.showSurvLim = (float)survivalLimit;
-                this.lastShowSurvLim = (float)survivalLimit;
-                this.survLimFrom = (float)survivalLimit;
-                this.survLimTo = (float)survivalLimit;
+                this.showSurvLim = survivalLimit;
+                this.lastShowSurvLim = survivalLimit;
+                this.survLimFrom = survivalLimit;
+                this.survLimTo = survivalLimit;
                 this.survLimProg = 1f;
                 this.circles = new List<MeterCircle>();
                 for (int i = 0; i < maxFood; i++)
@@ -1335,7 +1335,7 @@ namespace IndividualFoodBars
                 }
                 if (this.ply.realizedCreature != null && (this.ply.realizedCreature as Player).forceSleepCounter > 0)
                 {
-                    this.forceSleep = Custom.LerpAndTick(this.forceSleep, Mathf.Pow(Mathf.InverseLerp(10f, 260f, (float)(this.ply.realizedCreature as Player).forceSleepCounter), 0.75f), 0.014f, 1f / Mathf.Lerp(180f, 4f, this.forceSleep));
+                    this.forceSleep = Custom.LerpAndTick(this.forceSleep, Mathf.Pow(Mathf.InverseLerp(10f, 260f, (this.ply.realizedCreature as Player).forceSleepCounter), 0.75f), 0.014f, 1f / Mathf.Lerp(180f, 4f, this.forceSleep));
                 }
                 else if (this.ply.realizedCreature != null && (this.ply.realizedCreature as Player).room != null && (this.ply.realizedCreature as Player).room.abstractRoom.shelter && !(this.ply.realizedCreature as Player).inShortcut && (this.ply.realizedCreature as Player).input[0].y < 0 && !(this.ply.realizedCreature as Player).input[0].jmp && !(this.ply.realizedCreature as Player).input[0].thrw && !(this.ply.realizedCreature as Player).input[0].pckp && (this.ply.realizedCreature as Player).IsTileSolid(1, 0, -1) && ((this.ply.realizedCreature as Player).input[0].x == 0 || ((!(this.ply.realizedCreature as Player).IsTileSolid(1, -1, -1) || !(this.ply.realizedCreature as Player).IsTileSolid(1, 1, -1)) && (this.ply.realizedCreature as Player).IsTileSolid(1, (this.ply.realizedCreature as Player).input[0].x, 0))))
                 {
@@ -1348,7 +1348,7 @@ namespace IndividualFoodBars
 
                 // When forceSleep is at 1, the survival line moves onto current food. A negative
                 // value pushes it past the survival limit, away from the food.
-                this.MoveSurvivalLimit(Mathf.Lerp((float)this.survivalLimit, (float)this.CurrentFood, this.forceSleep), false);
+                this.MoveSurvivalLimit(Mathf.Lerp(this.survivalLimit, this.CurrentFood, this.forceSleep), false);
 
                 this.pos = Vector2.Lerp(new Vector2(Mathf.Max(50f, this.hud.rainWorld.options.SafeScreenOffset.x + 5.5f), Mathf.Max(25f, this.hud.rainWorld.options.SafeScreenOffset.y + 17.25f) + 5f + 25f * row), this.hud.karmaMeter.pos + new Vector2(0f, 25f * row) + Custom.DegToVec(Mathf.Lerp(90f, 135f, this.downInCorner)) * (this.hud.karmaMeter.Radius + 22f + Custom.SCurve(Mathf.Pow(this.hud.rainMeter.fade, 0.4f), 0.5f) * 8f), Custom.SCurve(1f - this.downInCorner, 0.5f));
             }
@@ -1358,15 +1358,13 @@ namespace IndividualFoodBars
                 if (this.ply.realizedCreature == null)
                     return;
 
-                bool canProgressScreenshare = true;
-
-                int currentFood = (int)CurrentFood;
+                int currentFood = CurrentFood;
 
                 Debug.Log("showcount " + this.showCount.ToString());
 
                 // Adds one circle each time the delay reaches 0, with a delay of 10 updates
                 // between circles. Food above the circle count only increases showCount.
-                if (this.showCount < currentFood & canProgressScreenshare)
+                if (this.showCount < currentFood)
                 {
                     if (this.showCountDelay != 0)
                     {
@@ -1421,11 +1419,11 @@ namespace IndividualFoodBars
                 }
                 // timeCounter is used as the lerp factor and is clamped to 1, so once it passes 1
                 // the current survival value is drawn.
-                this.lineSprite.x = this.DrawPos(timeStacker).x + this.CircleDistance(timeStacker) * (Mathf.Lerp(this.lastShowSurvLim, this.showSurvLim, (float)this.timeCounter) - 0.25f);
+                this.lineSprite.x = this.DrawPos(timeStacker).x + this.CircleDistance(timeStacker) * (Mathf.Lerp(this.lastShowSurvLim, this.showSurvLim, this.timeCounter) - 0.25f);
                 this.lineSprite.y = this.DrawPos(timeStacker).y;
                 this.lineSprite.alpha = fade;
                 this.lineSprite.color = Color.white;
-                this.darkFade.x = this.DrawPos(timeStacker).x + this.CircleDistance(timeStacker) * (float)this.circles.Count * 0.35f;
+                this.darkFade.x = this.DrawPos(timeStacker).x + this.CircleDistance(timeStacker) * this.circles.Count * 0.35f;
                 this.darkFade.y = this.DrawPos(timeStacker).y - 70f;
                 this.darkFade.scaleX = 37.5f;
                 this.darkFade.scaleY = 18.75f;
@@ -1455,7 +1453,7 @@ namespace IndividualFoodBars
                 {
                     // Circles at or past the survival limit are shifted half a spacing to the
                     // right. For example, circle 5 with a limit of 4 sits at 150 + 15 = 165.
-                    return this.meter.CircleDistance(timeStacker) * (float)this.number + (float)((this.number >= this.meter.ShowSurvivalLimit) ? ((double)(this.meter.CircleDistance(timeStacker) / 2f)) : 0.0);
+                    return this.meter.CircleDistance(timeStacker) * this.number + ((this.number >= this.meter.ShowSurvivalLimit) ? this.meter.CircleDistance(timeStacker) / 2f : 0f);
                 }
 
                 public void AddGradient()
@@ -1524,7 +1522,7 @@ namespace IndividualFoodBars
                     {
                         if (!this.plopped)
                         {
-                            this.rads[i, 0] = (float)this.circles[i].snapRad / 2f;
+                            this.rads[i, 0] = this.circles[i].snapRad / 2f;
                             this.rads[i, 1] = 0f;
                         }
                         else
@@ -1532,9 +1530,9 @@ namespace IndividualFoodBars
                             this.rads[i, 0] += this.rads[i, 1];
                             // A damped spring: the velocity decays faster below the target radius
                             // and is pulled toward snapRad at 0.2 per update.
-                            this.rads[i, 1] *= (this.rads[i, 0] < (float)this.circles[i].snapRad) ? 0.8f : 0.95f;
-                            this.rads[i, 1] += ((float)this.circles[i].snapRad - this.rads[i, 0]) * 0.2f;
-                            this.rads[i, 0] = Custom.LerpAndTick(this.rads[i, 0], (float)this.circles[i].snapRad, 0.0001f, 0.2f);
+                            this.rads[i, 1] *= (this.rads[i, 0] < this.circles[i].snapRad) ? 0.8f : 0.95f;
+                            this.rads[i, 1] += (this.circles[i].snapRad - this.rads[i, 0]) * 0.2f;
+                            this.rads[i, 0] = Custom.LerpAndTick(this.rads[i, 0], this.circles[i].snapRad, 0.0001f, 0.2f);
                         }
                     }
                     this.circles[0].color = 0;
@@ -1553,10 +1551,10 @@ namespace IndividualFoodBars
                             this.foodPlopped = false;
                             this.eaten = false;
                         }
-                        this.circles[1].fade = Mathf.Pow(Mathf.InverseLerp(0f, 35f, (float)this.eatCounter), 1.2f) * this.meter.fade;
-                        if ((float)this.eatCounter > 30f)
+                        this.circles[1].fade = Mathf.Pow(Mathf.InverseLerp(0f, 35f, this.eatCounter), 1.2f) * this.meter.fade;
+                        if (this.eatCounter > 30f)
                         {
-                            this.rads[0, 0] = Custom.LerpAndTick(this.rads[0, 0], 13f + 0.5f * Mathf.Sin(Mathf.InverseLerp(30f, 50f, (float)this.eatCounter) * 3.1415927f), 0.02f, 1.5f + 0.5f * Mathf.InverseLerp(30f, 50f, (float)this.eatCounter));
+                            this.rads[0, 0] = Custom.LerpAndTick(this.rads[0, 0], 13f + 0.5f * Mathf.Sin(Mathf.InverseLerp(30f, 50f, this.eatCounter) * Mathf.PI), 0.02f, 1.5f + 0.5f * Mathf.InverseLerp(30f, 50f, this.eatCounter));
                             this.rads[0, 1] *= 0f;
                         }
                         else if (this.eatCounter == 29)
@@ -1566,7 +1564,7 @@ namespace IndividualFoodBars
                         }
                         // While being eaten, the inner circle shrinks from full radius to half
                         // over the last 40 updates.
-                        this.rads[1, 0] = Custom.LerpMap((float)this.eatCounter, 40f, 0f, (float)this.circles[1].snapRad, (float)this.circles[1].snapRad / 2f);
+                        this.rads[1, 0] = Custom.LerpMap(this.eatCounter, 40f, 0f, this.circles[1].snapRad, this.circles[1].snapRad / 2f);
                     }
                     else
                     {
@@ -1671,10 +1669,9 @@ namespace IndividualFoodBars
                     bool isVisualizeMode = RotundWorld.BellyPlus.VisualsOnly();
                     if (!isVisualizeMode)
                     {
-                        var extraBonusPips = 0;
                         this.bonusCircles = new List<FSprite>();
                         this.bonusCircles2 = new List<FSprite>();
-                        for (int i = 0; i < RotundWorld.BellyPlus.MaxBonusPips + extraBonusPips; i++)
+                        for (int i = 0; i < RotundWorld.BellyPlus.MaxBonusPips; i++)
                         {
                             this.bonusCircles.Add(new FSprite("pixel", true));
                             owner.fContainer.AddChild(this.bonusCircles[i]);
